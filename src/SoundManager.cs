@@ -202,7 +202,7 @@ public class SoundManager : MonoBehaviour
     /// <param name="location">The location in 2D space where to play the sound.</param>
     /// <param name="loop">If set to true, the sound will loop until you tell it to stop.</param>
     /// <param name="sound3d">If set to false, the sound will play at 2d.</param>
-    public virtual AudioSource PlaySound(AudioClip[] sfxs, Vector3 location, bool loop = false, bool sound3d = true)
+    public virtual AudioSource PlaySound(AudioClip[] sfxs, Vector3 location, bool loop = false, bool sound3d = true, bool randomSoundTone = false)
     {
         if (!Settings.SfxOn || sfxs.Length == 0)
             return null;
@@ -210,7 +210,10 @@ public class SoundManager : MonoBehaviour
         // A null entry plays nothing; no other entry is tried.
         if (sfxs[random] != null)
         {
-            return PlaySound(sfxs[random], location, loop, sound3d);
+            AudioSource source = PlaySound(sfxs[random], location, loop, sound3d);
+            // A repeated effect varies its pitch a little so it does not sound the same each time.
+            if (randomSoundTone) source.pitch = Random.Range(0.9f, 1.1f);
+            return source;
         }
 
         return null;

@@ -1,0 +1,7 @@
+// LeaderboardUI passes the difficulty as an int, so the order is fixed.
+public enum Difficulty
+{
+    Classic,
+    Normal,
+    Hard
+}

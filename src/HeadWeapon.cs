@@ -1,0 +1,5 @@
+public enum HeadWeapon
+{
+    Drill,
+    Gun
+}

@@ -1,0 +1,6 @@
+// LeaderboardManager casts ints to it: Car is 0, Points is 1.
+public enum LeaderboardType
+{
+    Car,
+    Points
+}

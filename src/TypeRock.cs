@@ -1,0 +1,5 @@
+public enum TypeRock
+{
+    Normal,
+    Explosive
+}
