@@ -129,6 +129,9 @@ namespace UnityEngine
         // Host: forgets everything, as a fresh start of the player.
         public static void Reset()
         {
+            // As the player quits: OnDisable and OnDestroy first, so no script keeps a static handler.
+            foreach (GameObject go in objects.ToArray())
+                if (go.transform.parent == null) DestroyNow(go);
             foreach (GameObject go in objects)
             {
                 go.destroyed = true;
