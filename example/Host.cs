@@ -221,8 +221,8 @@ public class Host
         bool Live(Component c) => c.GetComponent<Collider2D>().enabled;
         Mark<Holy>('O', h => true);
         Mark<Apple>('o', Live);
-        Mark<Rock>('R', r => Live(r) && r.tag == "Rock");
-        Mark<Rock>('X', r => Live(r) && r.tag == "Explosive");
+        Mark<Rock>('R', r => Live(r) && (TypeRock)r.Get("typeRock") == TypeRock.Normal);
+        Mark<Rock>('X', r => Live(r) && (TypeRock)r.Get("typeRock") == TypeRock.Explosive);
         Mark<Explosive>('E', Live);
         Mark<Mole>('m', Live);
         Mark<Sandworm>('W', w => true);

@@ -223,7 +223,10 @@ public static class Scenes
         ore.AddComponent<Apple>().Set("clipPickUp", Clips("PickUp"));
         NewObjectPoolerScript orePool = Pool("Pooler Ore", ore, 5);
 
+        // The head and the cars carry Rigidbody2Ds, as a trigger needs one on a side: ore, rocks,
+        // holes and the sandworm don't trigger one another.
         GameObject body = Sprite(Make("Body", tag: "BodyPart"), 0.4f);
+        body.AddComponent<Rigidbody2D>();
         Animate(body, Clip("Car", 1), Clip("Destroy", 0.5f), Clip("BlinkingTime", 0.3f));
         body.AddComponent<Body>()
             .Set("trailCar", Particle("Trail", body.transform))
@@ -241,6 +244,7 @@ public static class Scenes
 
         // The head: the train starts in the middle of the grid, heading up.
         GameObject head = Sprite(Make("Head", 10, 5, tag: "HeadPart"), 0.4f);
+        head.AddComponent<Rigidbody2D>();
         head.AddComponent<HeadController>()
             .Set("poolerBodyPrefab", bodyPool)
             .Set("childList", new List<Transform>())
@@ -350,7 +354,8 @@ public static class Scenes
 
     static GameObject RockPrefab(string name, TypeRock type)
     {
-        GameObject rock = Sprite(Make(name, tag: type == TypeRock.Normal ? "Rock" : "Explosive"), 0.4f);
+        // Both kinds are tagged Rock: blasts chain by that tag, and Rock.Explode acts by type.
+        GameObject rock = Sprite(Make(name, tag: "Rock"), 0.4f);
         rock.AddComponent<Rock>()
             .Set("typeRock", type)
             .Set("spark", Particle("Spark", rock.transform))

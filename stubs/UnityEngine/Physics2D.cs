@@ -77,6 +77,8 @@ namespace UnityEngine
             // A cell hash: overlapping circles sit in the same or a neighbouring cell.
             var grid = new Dictionary<(int, int), List<int>>();
             var centers = new Vector2[all.Count];
+            // As in Unity, a pair sends trigger messages only when one side has a Rigidbody2D.
+            bool[] bodied = all.ConvertAll(HasBody).ToArray();
             var now = new HashSet<long>();
             var fresh = new List<(CircleCollider2D, CircleCollider2D)>();
             for (int i = 0; i < all.Count; i++)
@@ -89,7 +91,7 @@ namespace UnityEngine
                             foreach (int j in near)
                             {
                                 float r = all[i].radius + all[j].radius;
-                                if (all[i].gameObject == all[j].gameObject || (centers[i] - centers[j]).sqrMagnitude >= r * r) continue;
+                                if (all[i].gameObject == all[j].gameObject || !bodied[i] && !bodied[j] || (centers[i] - centers[j]).sqrMagnitude >= r * r) continue;
                                 long key = Key(all[i], all[j]);
                                 now.Add(key);
                                 if (!touching.Contains(key)) fresh.Add((all[j], all[i]));
@@ -110,6 +112,13 @@ namespace UnityEngine
                 // The second side still hears of it unless the first call took it away.
                 if (b.Active) Send(b, a);
             }
+        }
+
+        static bool HasBody(Component c)
+        {
+            for (Transform t = c.transform; t != null; t = t.parent)
+                if (t.GetComponent<Rigidbody2D>() != null) return true;
+            return false;
         }
 
         static long Key(Collider2D a, Collider2D b) => a.id < b.id ? (long)a.id << 32 | (uint)b.id : (long)b.id << 32 | (uint)a.id;
