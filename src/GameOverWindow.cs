@@ -8,7 +8,7 @@ public class GameOverWindow : MonoBehaviour
     [SerializeField] private GameObject goHighscore;
     [SerializeField] private GameObject goHighscoreCar;
 
-    private void Awake()
+    protected virtual void Awake()
     {
         // Instance is known before the window hides, so it can start hidden.
         Instance = this;
@@ -17,9 +17,14 @@ public class GameOverWindow : MonoBehaviour
 
     public static void ShowStatic(bool highscore, bool highscoreCar)
     {
-        Instance.gameObject.SetActive(true);
-        Instance.goHighscore.SetActive(highscore);
-        Instance.goHighscoreCar.SetActive(highscoreCar);
+        Instance.Show(highscore, highscoreCar);
+    }
+
+    protected void Show(bool highscore, bool highscoreCar)
+    {
+        gameObject.SetActive(true);
+        goHighscore.SetActive(highscore);
+        goHighscoreCar.SetActive(highscoreCar);
 
         // The in-game board uploads both records when enabled, then lists this difficulty's board;
         // a scene may have none.
