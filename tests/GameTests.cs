@@ -52,6 +52,17 @@ public class GameTests : Play
     }
 
     [Fact]
+    public void ASandwormsHoleKillsTheHeadThenCloses()
+    {
+        Start();
+        Run("place sandworm 17 10", "key space", "wait 0.9", "key rightArrow", "wait 1.5");
+        Assert.Equal("Dead", Read("state"));
+        Assert.Equal("ACH_KILLED_BY_HOLE", Read("achievements"));
+        Run("wait 5");
+        Assert.DoesNotContain('O', Host.Map());
+    }
+
+    [Fact]
     public void TheShieldAbsorbsHitsWhileItBlinksThenTheNextKills()
     {
         Start();

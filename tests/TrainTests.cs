@@ -10,6 +10,11 @@ public class TrainTests : Play
         return Host.Map().Count(m => m == c);
     }
 
+    static T Pooled<T>(string pool)
+    {
+        return GameObject.Find(pool).GetComponent<NewObjectPoolerScript>().GetPooledObject().GetComponent<T>();
+    }
+
     // Ores on the way, then up, right, down and left into the train's own cars.
     void Loop(Difficulty d, HeadWeapon w, params string[] ores)
     {
@@ -186,6 +191,18 @@ public class TrainTests : Play
         Run("place mole 10 8", "key space", "wait 1");
         Assert.Equal("Dead", Read("state"));
         Assert.Contains("ACH_KILLED_BY_MOLE", Read("achievements"));
+    }
+
+    [Fact]
+    public void AMoleStopsToDigWithALoopingSoundThatStops()
+    {
+        Start();
+        Pooled<Mole>("Pooler Mole").Set("timeRandomToStopMovement", new Vector2(0.5f, 0.5f)).Set("timeRandomStopped", new Vector2(1, 1));
+        Run("place mole 2 2", "key space", "wait 2");
+        AudioSource dig = Object.FindObjectsOfType<AudioSource>().Single(a => a.clip != null && a.clip.name == "MoleDig 1");
+        Assert.True(dig.loop && dig.isPlaying);
+        Run("wait 1");
+        Assert.True(dig == null);
     }
 
     [Theory]
