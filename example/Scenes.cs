@@ -285,7 +285,7 @@ public static class Scenes
         mole.AddComponent<CircleCollider2D>().radius = 0.4f;
         Make("Sprite", parent: mole.transform).AddComponent<SpriteRenderer>();
         mole.AddComponent<AudioSource>();
-        Animate(mole, Clip("Spawn", 1, (1, "SpawnedDone")), Clip("Despawn Skeleton", 1));
+        Animate(mole, Clip("Spawn", 1, (1, "SpawnedDone")), Clip("Walking", 0.5f, (0, "PlayClipWalk")), Clip("Despawn Skeleton", 1));
         mole.AddComponent<Mole>()
             .Set("clipDestroy", Clips("MoleDead"))
             .Set("clipWalking", Clips("MoleWalk"))
