@@ -113,6 +113,19 @@ public class TrainTests : Play
     }
 
     [Fact]
+    public void ABlastCutsTheTailFromTheNearestCarInRange()
+    {
+        Start(Difficulty.Hard);
+        Run("place ore 10 6", "place ore 10 7", "key space", "wait 0.9", "key rightArrow", "wait 0.7");
+        Assert.Equal("13,10 Right", Read("head"));
+        // A blast at 8,6 reaches the last two cars, near 10,7 and 10,8, and not the head.
+        Run("place explosive 8 6", "wait 0.05", "send Explosive(Clone) Explode", "wait 0.5");
+        Assert.Equal("Alive", Read("state"));
+        Assert.Equal(4, Number("length"));
+        Assert.Equal(4, Number("cars"));
+    }
+
+    [Fact]
     public void AShotPassesOreAndKillsAMole()
     {
         Start(weapon: HeadWeapon.Gun);
