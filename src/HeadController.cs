@@ -523,12 +523,14 @@ public class HeadController : MonoBehaviour
 
     /// <summary>
     /// This walks the live childList with a shake per body. At 0.07 s apiece, 20 bodies take 1.4 s.
+    /// A blast may cut the tail during a wait; those cars explode in its own list, so this stops.
     /// </summary>
     private IEnumerator ExplodeBodies()
     {
         for (int i = 0; i < childList.Count; i++)
         {
             yield return new WaitForSeconds(timeBtExplodeBodiesGameOver);
+            if (i >= childList.Count) break;
             ShakeCamera.Instance.ShakeDead();
             childList[i].GetComponent<Body>().Explode();
         }

@@ -123,6 +123,11 @@ public class TrainTests : Play
         Assert.Equal("Alive", Read("state"));
         Assert.Equal(4, Number("length"));
         Assert.Equal(4, Number("cars"));
+        // Driven into an explosive, the blast kills the head and reaches its cars: each explodes once.
+        Body[] cars = HeadController.Instance.childList.Select(t => t.GetComponent<Body>()).ToArray();
+        Run("place explosive 15 10", "wait 1");
+        Assert.Equal("Dead", Read("state"));
+        Assert.All(cars, c => Assert.False(c.GetComponent<SpriteRenderer>().enabled));
     }
 
     [Fact]
