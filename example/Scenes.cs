@@ -24,6 +24,9 @@ public class Options
 public static class Scenes
 {
     public static Options Options = new Options();
+    // User layers: ore, bullets and holes lie out of the blasts' reach (their masks hold Default
+    // alone); the grid's border is seen by the moles' probes alone.
+    const int Items = 6, Border = 7;
 
     // The objects the host reads or places, as the last built scene holds them.
     public static GameObject Hud, Wait, Pause, GameOver, Win, Sandworm, Loading;
@@ -215,9 +218,22 @@ public static class Scenes
             .Set("bgMusic", music)
             .Set("bgMusicClips", Clips("Track", 3, 120))
             .Set("gridGO", Make("Grid"));
+        for (int x = -1; x <= grid.x + 1; x++)
+        {
+            for (int y = -1; y <= grid.y + 1; y++)
+            {
+                if (x >= 0 && y >= 0 && x <= grid.x && y <= grid.y) continue;
+                GameObject edge = Make("Border", x, y, gameHandler.gridGO.transform);
+                edge.layer = Border;
+                edge.AddComponent<CircleCollider2D>().radius = 0.4f;
+            }
+        }
+        // Bullets fly on past the border, as the project's layer collision matrix has it.
+        Physics2D.IgnoreLayerCollision(Items, Border);
 
         // Ore, bodies and bullets.
         GameObject ore = Sprite(Make("Ore", tag: "Apple"), 0.4f);
+        ore.layer = Items;
         AnimationClip glitter = Clip("Glitter", 0.5f);
         Animate(ore, Clip("Idle", 1), glitter).runtimeAnimatorController.AddBehaviour("Glitter", ScriptableObject.CreateInstance<CancelGlitterAnimation>());
         ore.AddComponent<Apple>().Set("clipPickUp", Clips("PickUp"));
@@ -238,6 +254,7 @@ public static class Scenes
         NewObjectPoolerScript bodyPool = Pool("Pooler Body", body, 20);
 
         GameObject bullet = Sprite(Make("Bullet", tag: "Bullet"), 0.2f);
+        bullet.layer = Items;
         bullet.AddComponent<Rigidbody2D>();
         bullet.AddComponent<Bullet>();
         NewObjectPoolerScript bulletPool = Pool("Pooler Bullet", bullet, 5);
@@ -274,6 +291,7 @@ public static class Scenes
             .Set("poolerExplosiveRock", Pool("Pooler Explosive Rock", explosiveRock, 4))
             .Set("poolerExplosive", Pool("Pooler Explosive", explosive, 4))
             .Set("poolerOre", orePool)
+            .Set("maskFreeCell", (LayerMask)(1 | 1 << Items))
             .Set("qttRocks", o.Rocks);
         if (o.RandomOre)
         {
@@ -287,6 +305,7 @@ public static class Scenes
         mole.AddComponent<AudioSource>();
         Animate(mole, Clip("Spawn", 1, (1, "SpawnedDone")), Clip("Walking", 0.5f, (0, "PlayClipWalk")), Clip("Despawn Skeleton", 1));
         mole.AddComponent<Mole>()
+            .Set("maskCheckNearbyObjects", (LayerMask)(1 | 1 << Items | 1 << Border))
             .Set("clipDestroy", Clips("MoleDead"))
             .Set("clipWalking", Clips("MoleWalk"))
             .Set("clipDigging", Clips("MoleDig"))
@@ -298,12 +317,13 @@ public static class Scenes
         Pool("Pooler Mole", mole, 3);
 
         GameObject hole = Sprite(Make("Holy", tag: "Holy"), 0.4f);
+        hole.layer = Items;
         Animate(hole, Clip("Hole Exit", 1));
         hole.AddComponent<Holy>();
         Pool("Pooler Holy", hole, 3);
 
         Sandworm = Sprite(Make("Sandworm", 15, 8, tag: "Enemy", active: false), 0.4f);
-        Animate(Sandworm, Clip("Idle", 1), Clip("Atk", 2, (0.5f, "EnableCollider"), (1.5f, "InstantiateHoleExit"), (2, "Disappear")), Clip("Dead", 1));
+        Animate(Sandworm, Clip("Idle", 1), Clip("Atk", 2, (0.5f, "EnableCollider"), (1.5f, "InstantiateHoleExit"), (2, "Disappear")), Clip("Dead", 1, (1, "Disappear")));
         Sandworm.AddComponent<global::Sandworm>()
             .Set("poolerOrePrefab", orePool)
             .Set("clipSpawn", Clips("WormSpawn"))

@@ -38,6 +38,9 @@ public class GameTests : Play
         Assert.Contains("STAT_WORMS=1", Read("stats"));
         Run("wait 0.5");
         Assert.Equal("2", Read("length"));
+        // Its Dead clip ends with Disappear.
+        Run("wait 0.5");
+        Assert.False(Scenes.Sandworm.activeSelf);
     }
 
     [Fact]

@@ -131,6 +131,21 @@ public class TrainTests : Play
     }
 
     [Fact]
+    public void OreAndABulletInABlastStillWork()
+    {
+        Start(weapon: HeadWeapon.Gun, randomOre: true);
+        Transform ore = Object.FindObjectOfType<AppleController>().AppleInGame;
+        ore.position = new Vector3(11, 9, 0);
+        // The blast at 13,9 reaches the ore and the bullet flying up past 10,9.
+        Run("place explosive 13 9", "place explosiveRock 19 9", "key space", "key space", "wait 0.22", "send Explosive(Clone) Explode", "wait 0.5");
+        // The head turns onto the ore, and the same bullet, shot again, sets off the rock.
+        Run("key rightArrow", "wait 0.6", "key space", "wait 0.5");
+        Assert.Equal(2, Number("cars"));
+        Assert.NotSame(ore, Object.FindObjectOfType<AppleController>().AppleInGame);
+        Assert.Contains("STAT_EXPLOSIVES=2", Read("stats"));
+    }
+
+    [Fact]
     public void AShotPassesOreAndKillsAMole()
     {
         Start(weapon: HeadWeapon.Gun);
@@ -230,11 +245,14 @@ public class TrainTests : Play
     {
         Start();
         for (int i = 0; i < moles; i++) Run("place mole " + (2 + i * 2) + " 1");
-        Run("place hole 18 1");
+        Run("place hole 20 0");
         Object.FindObjectOfType<Holy>().Set("chanceAppear", 1f);
         // As the sandworm's animation event closes it.
         Run("key space", "key rightArrow", "send Holy(Clone) Disappear", "wait 2.1");
         Assert.Equal(expected, Number("moles"));
+        // The grid's border turns the moles near the edge.
+        Run("wait 10");
+        Assert.All(Object.FindObjectsOfType<Mole>(), m => Assert.True(m.transform.position.x >= 0 && m.transform.position.y >= 0 && m.transform.position.x <= 20 && m.transform.position.y <= 10));
     }
 
     [Theory]

@@ -35,6 +35,16 @@ namespace UnityEngine
 
         // Pairs (by object id) that overlapped at the last check.
         static HashSet<long> touching = new HashSet<long>();
+        // The layer collision matrix: pairs of layers that send each other no trigger messages.
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) ignoredLayers.Add(Layers(layer1, layer2));
+            else ignoredLayers.Remove(Layers(layer1, layer2));
+        }
+
+        static (int, int) Layers(int a, int b) => a < b ? (a, b) : (b, a);
 
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = AllLayers)
         {
@@ -91,7 +101,8 @@ namespace UnityEngine
                             foreach (int j in near)
                             {
                                 float r = all[i].radius + all[j].radius;
-                                if (all[i].gameObject == all[j].gameObject || !bodied[i] && !bodied[j] || (centers[i] - centers[j]).sqrMagnitude >= r * r) continue;
+                                if (all[i].gameObject == all[j].gameObject || !bodied[i] && !bodied[j] || (centers[i] - centers[j]).sqrMagnitude >= r * r
+                                    || ignoredLayers.Contains(Layers(all[i].gameObject.layer, all[j].gameObject.layer))) continue;
                                 long key = Key(all[i], all[j]);
                                 now.Add(key);
                                 if (!touching.Contains(key)) fresh.Add((all[j], all[i]));
