@@ -97,6 +97,8 @@ public class Body : MonoBehaviour
         {
             shieldModel.SetActive(HeadController.Instance.shield.ShieldActive);
         }
+        // A car that joins while the shield is in use blinks with the others.
+        StartCoroutine(WaitToAnimBlinkingTime());
         Score.AddScoreCar();
         Score.AddScore(pointsToAdd);
     }

@@ -72,17 +72,19 @@ public class GameTests : Play
         Ores(5);
         Run("key space", "wait 0.9", "key rightArrow", "wait 0.3");
         Assert.Equal("active", Read("shield"));
-        Assert.All(Cars, c => Assert.True(c.shieldModel.activeSelf));
-        // Off the right edge at 20,10 and on, a hit each cell.
-        Run("wait 2");
+        Assert.All(Cars, c => Assert.True(c.shieldModel.activeSelf && !c.anim.GetBool("BlinkingTime")));
+        // Off the right edge at 20,10 and on, a hit each cell; the cars of an ore taken then blink too.
+        Run("wait 2", "place ore 23 10", "wait 0.6");
         Assert.Equal("Alive", Read("state"));
         Assert.Equal("active in use", Read("shield"));
+        Assert.Equal(12, Cars.Length);
         Assert.All(Cars, c => Assert.True(c.anim.GetBool("BlinkingTime")));
-        Run("wait 1.5");
+        Run("wait 0.9");
         Assert.Equal("Alive", Read("state"));
         Run("wait 0.7");
         Assert.Equal("Dead", Read("state"));
         Assert.Equal("down", Read("shield"));
+        Assert.All(Cars, c => Assert.False(c.anim.GetBool("BlinkingTime")));
     }
 
     [Fact]
