@@ -89,9 +89,9 @@ public class GameHandler : MonoBehaviour
             countCells += HeadController.Instance.childList.Count;
         }
 
-        // The count must match exactly; the Walking check keeps the win from firing again once
-        // state is Dead.
-        if (countCells == qttCellsGrid && HeadController.Instance.state == StateSnake.Walking)
+        // The count reaches or passes the cells (Hard grows by three); the Walking check keeps the
+        // win from firing again once state is Dead.
+        if (countCells >= qttCellsGrid && HeadController.Instance.state == StateSnake.Walking)
         {
             HeadController.Instance.state = StateSnake.Dead;
             GameWin();

@@ -131,18 +131,22 @@ public class GameTests : Play
         Assert.Equal("32", Read("ppu"));
     }
 
-    [Fact]
-    public void ATrainOnEveryCellWins()
+    [Theory]
+    [InlineData(Difficulty.Normal, "ACH_UNLOCK_HARD_MODE ACH_50_CARS_MATCH ACH_200_CARS_MATCH")]
+    [InlineData(Difficulty.Hard, "ACH_50_CARS_MATCH ACH_200_CARS_MATCH")]
+    public void ATrainOnEveryCellWins(Difficulty difficulty, string achievements)
     {
-        Start();
+        Start(difficulty);
         HeadController head = HeadController.Instance;
         NewObjectPoolerScript pool = GameObject.Find("Pooler Body").GetComponent<NewObjectPoolerScript>();
+        // Hard grows by three: 228 cars, then an ore on the head's cell passes the 231 cells.
+        bool hard = difficulty == Difficulty.Hard;
         // As the game grows it: a spawned car on every cell but the head's.
         for (int x = 0; x <= 20; x++)
         {
             for (int y = 0; y <= 10; y++)
             {
-                if (x == 10 && y == 5) continue;
+                if (x == 10 && y == 5 || hard && (x == 10 && y == 6 || x == 20 && y == 10)) continue;
                 GameObject car = pool.GetPooledObject();
                 car.transform.position = new Vector3(x, y, 0);
                 car.SetActive(true);
@@ -150,12 +154,13 @@ public class GameTests : Play
                 car.GetComponent<Body>().Spawn();
             }
         }
-        Run("key space", "wait 0.1");
+        if (hard) Run("place ore 10 5");
+        Run("key space", "wait 0.3");
         Assert.Equal("Dead", Read("state"));
         Assert.Equal("HUD off, wait off, pause off, game over off, win on", Read("windows"));
         Assert.EndsWith("WinWindow on/on", Read("records"));
         // The cars' achievements came on the way.
-        Assert.Equal("ACH_UNLOCK_HARD_MODE ACH_50_CARS_MATCH ACH_200_CARS_MATCH", Read("achievements"));
+        Assert.Equal(achievements, Read("achievements"));
     }
 
     [Fact]
