@@ -46,6 +46,9 @@ public class LeaderboardManager : MonoBehaviour
 	//Flag that tells if it's in the main menu or ingame
 	[SerializeField] bool inMainMenu;
 
+	//The fill still running, stopped when a new one starts
+	Coroutine fillLeaderboard;
+
 	#endregion
 
 	private void OnEnable()
@@ -124,7 +127,7 @@ public class LeaderboardManager : MonoBehaviour
 			SteamLeaderboard.instance.Initialize("LB_Car_" + diff.ToString());
 			// FillLeaderboard polls for the leaderboard to finish initializing, so it has to start
 			// after the Initialize call.
-			StartCoroutine(FillLeaderboard());
+			RestartFill();
 		}
 	}
 
@@ -142,7 +145,7 @@ public class LeaderboardManager : MonoBehaviour
 			diff = (Difficulty)difficulty;
 			//Initialize the leaderboard manager with the current Difficulty
 			SteamLeaderboard.instance.Initialize("LB_Car_" + diff.ToString());
-			StartCoroutine(FillLeaderboard());
+			RestartFill();
 		}
 	}
 
@@ -165,10 +168,17 @@ public class LeaderboardManager : MonoBehaviour
 			return;
 
 		rkRange = (LeaderboardRange)range;
-		// This call passes a new enumerator, so it does not stop a fill that is already running
-		// and two fills can overlap.
-		StopCoroutine(FillLeaderboard());
-		StartCoroutine(FillLeaderboard());
+		RestartFill();
+	}
+
+	/// <summary>
+	/// Stops the fill still waiting for its leaderboard, so its rows never join the new one's
+	/// </summary>
+	void RestartFill()
+	{
+		if (fillLeaderboard != null)
+			StopCoroutine(fillLeaderboard);
+		fillLeaderboard = StartCoroutine(FillLeaderboard());
 	}
 
 	/// <summary>
@@ -191,8 +201,7 @@ public class LeaderboardManager : MonoBehaviour
 			else
 				SteamLeaderboard.instance.Initialize("LB_Score_" + diff.ToString());
 		}
-		StopCoroutine(FillLeaderboard());
-		StartCoroutine(FillLeaderboard());
+		RestartFill();
 	}
 
 	/// <summary>

@@ -42,10 +42,11 @@ public class MenuTests : Play
         Die("Bob", 2);
         Menu("Cid", "Ann");
         Assert.Equal("Car Global: 1 Bob 4 | 2 Ann 2", Read("leaderboard"));
-        Run("key f4", "wait 1");
-        Assert.Equal("Car Local: ", Read("leaderboard"));
-        Run("key f4", "wait 1");
+        // Two quick changes: the first fill, still waiting, gives way to the second.
+        Run("key f4", "key f4", "wait 1");
         Assert.Equal("Car Friends: 2 Ann 2", Read("leaderboard"));
+        Run("key f3", "wait 1");
+        Assert.Equal("Car Local: ", Read("leaderboard"));
     }
 
     [Fact]
