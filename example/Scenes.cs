@@ -234,8 +234,10 @@ public static class Scenes
         // Ore, bodies and bullets.
         GameObject ore = Sprite(Make("Ore", tag: "Apple"), 0.4f);
         ore.layer = Items;
-        AnimationClip glitter = Clip("Glitter", 0.5f);
-        Animate(ore, Clip("Idle", 1), glitter).runtimeAnimatorController.AddBehaviour("Glitter", ScriptableObject.CreateInstance<CancelGlitterAnimation>());
+        RuntimeAnimatorController oreController = Animate(ore, Clip("Idle", 1), Clip("Glitter", 0.5f)).runtimeAnimatorController;
+        oreController.AddBehaviour("Glitter", ScriptableObject.CreateInstance<CancelGlitterAnimation>());
+        // The controller's Glitter starts true, so each ore that appears sparkles once.
+        oreController.SetDefault("Glitter", true);
         ore.AddComponent<Apple>().Set("clipPickUp", Clips("PickUp"));
         NewObjectPoolerScript orePool = Pool("Pooler Ore", ore, 5);
 

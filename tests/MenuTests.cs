@@ -114,12 +114,12 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void EnteringTheGlitterStateClearsItsFlag()
+    public void AnOreThatAppearsSparklesOnce()
     {
         Start();
-        Run("place ore 10 8");
+        Run("place ore 10 8", "wait 0.1");
         Animator anim = Object.FindObjectsOfType<Apple>().Single(a => a.gameObject.activeInHierarchy).GetComponent<Animator>();
-        anim.SetBool("Glitter", true);
+        Assert.Equal("Glitter", ((AnimationClip)anim.Get("clip")).name);
         Assert.False(anim.GetBool("Glitter"));
     }
 

@@ -40,6 +40,7 @@ namespace UnityEngine
     {
         internal readonly List<AnimationClip> clips;
         internal readonly Dictionary<string, List<StateMachineBehaviour>> behaviours = new Dictionary<string, List<StateMachineBehaviour>>();
+        internal readonly Dictionary<string, bool> defaults = new Dictionary<string, bool>();
 
         // Host: a controller is an asset in Unity; here it is its states, one clip a state, the first the default.
         public RuntimeAnimatorController(params AnimationClip[] clips) => this.clips = new List<AnimationClip>(clips);
@@ -52,6 +53,9 @@ namespace UnityEngine
             if (!behaviours.TryGetValue(stateName, out var list)) behaviours[stateName] = list = new List<StateMachineBehaviour>();
             list.Add(behaviour);
         }
+
+        // Host: a bool parameter's default value, as the Animator window's parameter list holds it.
+        public void SetDefault(string name, bool value) => defaults[name] = value;
     }
 
     public struct AnimatorStateInfo
@@ -96,6 +100,8 @@ namespace UnityEngine
         void OnEnable()
         {
             if (m_Controller != null && m_Controller.clips.Count > 0) Enter(m_Controller.clips[0].name);
+            // The parameters take their defaults on enable: a bool that starts true enters its state.
+            if (m_Controller != null) foreach (var p in m_Controller.defaults) SetBool(p.Key, p.Value);
         }
 
         // Unity resets the controller's parameters when its object goes inactive.
