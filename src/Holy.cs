@@ -59,7 +59,7 @@ public class Holy : MonoBehaviour
         // disappear and a 1 s clip, the trigger fires at 2 s.
         Invoke("SetDisappearAnim", timeToDisappear - animExitTime);
 
-        // The mole limit is checked only now, not again when InstantiateMole runs after its delay.
+        // Checked again in InstantiateMole, since other holes may let out moles during the delay.
         if(poolerMole != null && ObjectsManager.Instance.qttMoleInScene < ObjectsManager.Instance.qttMaxMoleInScene)
             Invoke("InstantiateMole", timeToAppearMole);
     }
@@ -73,7 +73,7 @@ public class Holy : MonoBehaviour
     private void InstantiateMole()
     {
         // Random.Range with floats includes 1, so a chanceAppear of 1 always spawns.
-        if(UnityEngine.Random.Range(0f, 1f) <= chanceAppear)
+        if(ObjectsManager.Instance.qttMoleInScene < ObjectsManager.Instance.qttMaxMoleInScene && UnityEngine.Random.Range(0f, 1f) <= chanceAppear)
         {
             Mole m = poolerMole.GetPooledObject().GetComponent<Mole>();
             m.transform.position = transform.position;
@@ -129,12 +129,14 @@ public class Holy : MonoBehaviour
             randomPoint = originalPosition + (UnityEngine.Random.onUnitSphere * shakeMagnitude);
             randomPoint.z = 0f;
             
-            transform.localPosition = randomPoint;
+            transform.position = randomPoint;
   
             yield return new WaitForEndOfFrame();
 
             currentTime += Time.deltaTime;
         }
         while(currentTime < shakeTime);
+
+        transform.position = originalPosition;
     }
 }

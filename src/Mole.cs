@@ -104,6 +104,7 @@ public class Mole : MonoBehaviour
         anim.SetBool("Spawned", false);
         anim.SetBool("Walking", false);
         alive = true;
+        spawned = false;
         collider2d.enabled = true;
         spriteRenderer.sortingLayerName = sortingLayerAlive;
         // Paired with the decrement in OnDisable, so every enable and disable must keep the scene
@@ -255,8 +256,8 @@ public class Mole : MonoBehaviour
     {
         if (collision.tag == "HeadPart")
         {
-            // Any contact with the head counts as a snake death here, even when the shield also
-            // kills the mole.
+            // With the shield up, SnakeDied spends it instead of killing, and the shield kills the
+            // mole.
             GameHandler.SnakeDied();
 
             if (HeadController.Instance.shield.ShieldActive)
@@ -335,7 +336,7 @@ public class Mole : MonoBehaviour
         {
             randomPos = oldPosition + Random.onUnitSphere * shakeMagnitude;
             randomPos.z = 0f;
-            this.transform.localPosition = randomPos;
+            this.transform.position = randomPos;
             yield return new WaitForEndOfFrame();
             currentTime += Time.deltaTime;
         } while (currentTime < shakeTime);

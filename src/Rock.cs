@@ -53,6 +53,7 @@ public class Rock : MonoBehaviour
 
     void OnEnable()
     {
+        pierced = false;
         switch (UnityEngine.Random.Range(0, 4))
         {
             case 0:
@@ -151,7 +152,7 @@ public class Rock : MonoBehaviour
         {
             newPosition = oldPosition + UnityEngine.Random.onUnitSphere * shakeMagnitude;
             newPosition.z = 0;
-            transform.localPosition = newPosition;
+            transform.position = newPosition;
 
             yield return new WaitForEndOfFrame();
         }

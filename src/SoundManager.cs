@@ -117,13 +117,15 @@ public class SoundManager : MonoBehaviour
         // timeScale 0 the fade does not advance.
         float duration = t;
 
-        float volumeAux = _backgroundMusic.volume;
+        // The track is kept, so a track started during the fade is neither faded nor stopped.
+        AudioSource music = _backgroundMusic;
+        float volumeAux = music.volume;
 
         while (timeElapsed < duration)
         {
             // From volume 1 over 0.5 s, volume is 0.5 after 0.25 s. The volume is left at zero
             // after Stop.
-            _backgroundMusic.volume = Mathf.Lerp(volumeAux, 0, timeElapsed / duration);
+            music.volume = Mathf.Lerp(volumeAux, 0, timeElapsed / duration);
             timeElapsed += Time.deltaTime;
 
             yield return null;
@@ -131,7 +133,7 @@ public class SoundManager : MonoBehaviour
 
         yield return null;
 
-        _backgroundMusic.Stop();
+        music.Stop();
         yield break;
     }
 

@@ -6,15 +6,15 @@ using UnityEngine.InputSystem.Controls;
 public class WaitPlayPanel : MonoBehaviour {
 
     private bool m_ButtonPressed = false;
+    private System.Action<InputEventPtr, InputDevice> m_OnEvent;
 
     private void Awake() {
         // Zero anchored position and size delta make the panel match its parent's anchors.
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         transform.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
 
-        // Handler is never removed from InputSystem.onEvent, so it stays attached after this panel
-        // is disabled or destroyed.
-        InputSystem.onEvent += (eventPtr, device) => {
+        // Kept so OnDestroy can remove it; it stays attached while the panel is only disabled.
+        InputSystem.onEvent += m_OnEvent = (eventPtr, device) => {
 
             // Only state events carry control values; others are ignored.
             if(!eventPtr.IsA<StateEvent>() && !eventPtr.IsA<DeltaStateEvent>())
@@ -54,5 +54,9 @@ public class WaitPlayPanel : MonoBehaviour {
             HeadController.Instance.state = StateSnake.Alive;
             gameObject.SetActive(false);
         }
+    }
+
+    private void OnDestroy() {
+        InputSystem.onEvent -= m_OnEvent;
     }
 }

@@ -225,5 +225,12 @@ public class GameTests : Play
         AudioSource pickUp = Object.FindObjectsOfType<AudioSource>().Single(s => s.clip.name == "PickUp 1");
         Assert.Equal(new Vector3(10, 6, 0), pickUp.transform.position);
         Assert.True(pickUp.isPlaying);
+        // A track started while the last one fades keeps playing.
+        AudioSource next = new GameObject("Next").AddComponent<AudioSource>();
+        next.clip = GameHandler.Instance.bgMusic.clip;
+        SoundManager.Instance.StopBackgroundMusic(0.5f);
+        SoundManager.Instance.PlayBackgroundMusic(next);
+        Run("wait 0.6");
+        Assert.True(next.isPlaying && next.volume == 1);
     }
 }

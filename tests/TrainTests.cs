@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,18 @@ public class TrainTests : Play
         Run("key space", "wait 0.3", "key d", "wait 0.5");
         Assert.Equal("Alive", Read("state"));
         Assert.Equal("12,7 Right", Read("head"));
+    }
+
+    [Fact]
+    public void AReloadedGameKeepsOnePanelListeningForTheKey()
+    {
+        Start();
+        Run("load Game", "wait 0.1");
+        // The destroyed panel no longer listens.
+        var listeners = (System.Delegate)typeof(UnityEngine.InputSystem.InputSystem).GetField("onEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Single(listeners.GetInvocationList());
+        Run("key space", "wait 0.3");
+        Assert.Equal("Alive", Read("state"));
     }
 
     [Fact]
@@ -236,6 +249,15 @@ public class TrainTests : Play
         Assert.True(dig.loop && dig.isPlaying);
         Run("wait 1");
         Assert.True(dig == null);
+    }
+
+    [Fact]
+    public void APooledMoleWaitsForItsSpawnAgain()
+    {
+        Start();
+        Pooled<Mole>("Pooler Mole").Set("timeToDisappearSkeleton", 0.5f).Set("timeRandomToStopMovement", new Vector2(30, 30));
+        Run("key space", "place mole 3 3", "wait 1.5", "send Mole(Clone) Dead", "wait 2", "place mole 3 3", "wait 0.9");
+        Assert.Equal(new Vector3(3, 3, 0), Object.FindObjectOfType<Mole>().transform.position);
     }
 
     [Theory]
