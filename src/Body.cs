@@ -141,7 +141,7 @@ public class Body : MonoBehaviour
         StateSnake state = HeadController.Instance.state;
         switch (state)
         {
-            case StateSnake.Running:
+            case StateSnake.Alive:
                 HandleMovement();
                 break;
         }

@@ -89,9 +89,9 @@ public class GameHandler : MonoBehaviour
             countCells += HeadController.Instance.childList.Count;
         }
 
-        // The count reaches or passes the cells (Hard grows by three); the Walking check keeps the
+        // The count reaches or passes the cells (Hard grows by three); the Alive check keeps the
         // win from firing again once state is Dead.
-        if (countCells >= qttCellsGrid && HeadController.Instance.state == StateSnake.Walking)
+        if (countCells >= qttCellsGrid && HeadController.Instance.state == StateSnake.Alive)
         {
             HeadController.Instance.state = StateSnake.Dead;
             GameWin();
@@ -167,7 +167,7 @@ public class GameHandler : MonoBehaviour
     private void ControlPause()
     {
         // Se o jogador não estiver andando, não tente pausar.
-        if (HeadController.Instance.state != StateSnake.Walking)
+        if (HeadController.Instance.state != StateSnake.Alive)
         {
             return;
         }

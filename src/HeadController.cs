@@ -104,7 +104,7 @@ public class HeadController : MonoBehaviour
         if (GameHandler.IsGamePaused()) return;
         switch (state)
         {
-            case StateSnake.Running:
+            case StateSnake.Alive:
                 HandleInput();
                 break;
         }

@@ -271,8 +271,8 @@ public class Mole : MonoBehaviour
         }
         else if (collision.tag == "Bullet")
         {
-            // Bullets only kill the mole while the snake is in the NORMAL state.
-            if (HeadController.Instance.state == StateSnake.NORMAL)
+            // Bullets only kill the mole while the snake is Alive.
+            if (HeadController.Instance.state == StateSnake.Alive)
             {
                 Dead();
             }

@@ -225,8 +225,8 @@ public class Sandworm : MonoBehaviour
         collider2d.enabled = false;
         anim.SetBool(animStringDead, dead);
 
-        // Points are only awarded while the snake is in the NORMAL state.
-        if (HeadController.Instance.state == StateSnake.NORMAL)
+        // Points are only awarded while the snake is Alive.
+        if (HeadController.Instance.state == StateSnake.Alive)
             Score.AddScore(pointsToAdd);
 
         if (clipDestroy != null)
