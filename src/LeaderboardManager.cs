@@ -406,14 +406,10 @@ public class LeaderboardManager : MonoBehaviour
 	/// </summary>
 	void ChangeToNextRkType()
 	{
-		LeaderboardType rkTempType = rkType;
-
-		switch (rkTempType)
+		switch (rkType)
 		{
 			case LeaderboardType.Car:
-				// Type values are used as ints: Car is 0 and Points is 1, matching the casts in
-				// SetrkType.
-				SetrkType(1);
+				SetrkType((int)LeaderboardType.Points);
 				break;
 		}
 	}
@@ -423,12 +419,10 @@ public class LeaderboardManager : MonoBehaviour
 	/// </summary>
 	void ChangeToBeforeRkType()
 	{
-		LeaderboardType rkTempType = rkType;
-
-		switch (rkTempType)
+		switch (rkType)
 		{
 			case LeaderboardType.Points:
-				SetrkType(0);
+				SetrkType((int)LeaderboardType.Car);
 				break;
 		}
 	}
@@ -438,17 +432,14 @@ public class LeaderboardManager : MonoBehaviour
 	/// </summary>
 	void ChangeToNextRkRange()
 	{
-		var rkType = rkRange;
-
-		switch (rkType)
+		switch (rkRange)
 		{
 			case LeaderboardRange.Global:
-				// Range order is Global 0, Local 1, Friends 2; Friends is last, so this key does
-				// nothing there.
-				SetrkRange(1);
+				// Friends is last, so this key does nothing there.
+				SetrkRange((int)LeaderboardRange.Local);
 				break;
 			case LeaderboardRange.Local:
-				SetrkRange(2);
+				SetrkRange((int)LeaderboardRange.Friends);
 				break;
 		}
 	}
@@ -458,16 +449,14 @@ public class LeaderboardManager : MonoBehaviour
 	/// </summary>
 	void ChangeToBeforeRkRange()
 	{
-		var rkType = rkRange;
-
-		switch (rkType)
+		switch (rkRange)
 		{
 			case LeaderboardRange.Local:
 				// Global is first, so this key does nothing while Global is shown.
-				SetrkRange(0);
+				SetrkRange((int)LeaderboardRange.Global);
 				break;
 			case LeaderboardRange.Friends:
-				SetrkRange(1);
+				SetrkRange((int)LeaderboardRange.Local);
 				break;
 		}
 	}
