@@ -138,8 +138,7 @@ public class Body : MonoBehaviour
         {
             return;
         }
-        StateSnake state = HeadController.Instance.state;
-        switch (state)
+        switch (HeadController.Instance.state)
         {
             case StateSnake.Alive:
                 HandleMovement();

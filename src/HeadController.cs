@@ -183,7 +183,7 @@ public class HeadController : MonoBehaviour
                     target = target + DirectionVector(gridMoveDirection);
                     transform.position = new Vector3(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.y), 0);
                     PositionCheck();
-                    SetNewTarget2();
+                    SetNewTargetOnTurn();
                     lastDirection = gridMoveDirection;
                     lockKeyboard = false;
                 }
@@ -216,30 +216,30 @@ public class HeadController : MonoBehaviour
     {
         // Equal magnitudes, such as (0.7, 0.7) or no input, return 0 and leave the direction
         // unchanged.
-        int Direction = 0;
+        int direction = 0;
         if (Mathf.Abs(dir.x) > Mathf.Abs(dir.y))
         {   //Horizontal
             if (dir.x > 0) //Right
             {
-                Direction = 3;
+                direction = 3;
             }
             else //Left
             {
-                Direction = 4;
+                direction = 4;
             }
         }
         else if (Mathf.Abs(dir.y) > Mathf.Abs(dir.x))
         {   //Vertical
             if (dir.y > 0) //Up
             {
-                Direction = 1;
+                direction = 1;
             }
             else //Down
             {
-                Direction = 2;
+                direction = 2;
             }
         }
-        return Direction;
+        return direction;
     }
 
     /// <summary>
@@ -420,7 +420,7 @@ public class HeadController : MonoBehaviour
     }
 
     // When it turns right angle, does a different set of target
-    private void SetNewTarget2()
+    private void SetNewTargetOnTurn()
     {
         if (childList.Count > 0)
         {
