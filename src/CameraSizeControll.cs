@@ -15,8 +15,8 @@ public class CameraSizeControll : MonoBehaviour
     [SerializeField] private CinemachineConfiner CMConfiner;
     [SerializeField] private Animator CMAnimator;
     [SerializeField] private bool camFixed;
-    private int assetsPPUAuxiliar;
-    private int assetsPPUAuxiliar2;
+    private int settledPPU;
+    private int targetPPU;
     private bool gameover;
 
 
@@ -70,7 +70,7 @@ public class CameraSizeControll : MonoBehaviour
         SetPPUs();
 
         pixelPerfect.assetsPPU = camPPUs[0].ppu;
-        assetsPPUAuxiliar = pixelPerfect.assetsPPU;
+        settledPPU = pixelPerfect.assetsPPU;
 
         // if there is only one ppu set
         if (camPPUs.Length == 1)
@@ -114,16 +114,16 @@ public class CameraSizeControll : MonoBehaviour
 
     void CheckPPUs()
     {
-        // The highest stage whose length threshold is reached wins. assetsPPUAuxiliar2 keeps the
-        // same target from restarting its lerp every frame.
+        // The highest stage whose length threshold is reached wins. targetPPU keeps the same
+        // target from restarting its lerp every frame.
         for (int i = camPPUs.Length - 1; i >= 0; i--)
         {
             if (HeadController.Instance.childList.Count >= camPPUs[i].lenghtTrain)
             {
-                if (assetsPPUAuxiliar != camPPUs[i].ppu && assetsPPUAuxiliar2 != camPPUs[i].ppu)
+                if (settledPPU != camPPUs[i].ppu && targetPPU != camPPUs[i].ppu)
                 {
 
-                    assetsPPUAuxiliar2 = camPPUs[i].ppu;
+                    targetPPU = camPPUs[i].ppu;
                     StopAllCoroutines();
                     StartCoroutine(Lerp(i));
                 }
@@ -151,7 +151,7 @@ public class CameraSizeControll : MonoBehaviour
         float timeElapsed = 0f;
         float duration = lerpDuration;
         // Zooming out from or into the final stage takes twice lerpDuration.
-        if (assetsPPUAuxiliar == camPPUs[camPPUs.Length - 1].ppu || i == camPPUs.Length - 1)
+        if (settledPPU == camPPUs[camPPUs.Length - 1].ppu || i == camPPUs.Length - 1)
         {
             duration *= 2;
         }
@@ -159,14 +159,14 @@ public class CameraSizeControll : MonoBehaviour
         while (timeElapsed < duration)
         {
             // PPU is an integer, so the zoom moves in whole steps.
-            pixelPerfect.assetsPPU = (int)Mathf.Lerp(assetsPPUAuxiliar, camPPUs[i].ppu, timeElapsed / duration);
+            pixelPerfect.assetsPPU = (int)Mathf.Lerp(settledPPU, camPPUs[i].ppu, timeElapsed / duration);
             timeElapsed += Time.deltaTime;
             yield return null;
         }
 
         pixelPerfect.assetsPPU = camPPUs[i].ppu;
 
-        assetsPPUAuxiliar = pixelPerfect.assetsPPU;
+        settledPPU = pixelPerfect.assetsPPU;
 
         if (i == camPPUs.Length - 1)
         {

@@ -100,18 +100,18 @@ public class ScoreWindow : MonoBehaviour {
             // Reaching 35 cars in Classic unlocks both the Classic and Normal mode achievements
             // together, but only when the Classic one is not yet unlocked.
             if(value >= 35) {
-                bool achievementUnlocked1;
-                AchievementsManager.GetAchievement("ACH_UNLOCK_CLASSIC_MODE", out achievementUnlocked1);
-                if(!achievementUnlocked1) {
+                bool achievementUnlocked;
+                AchievementsManager.GetAchievement("ACH_UNLOCK_CLASSIC_MODE", out achievementUnlocked);
+                if(!achievementUnlocked) {
                     AchievementsManager.UnlockAchievement("ACH_UNLOCK_CLASSIC_MODE");
                     AchievementsManager.UnlockAchievement("ACH_UNLOCK_NORMAL_MODE");
                 }
             }
         } else if(GameHandler.Instance.difficulty == Difficulty.Normal) {
             if(value >= 150) {
-                bool achievementUnlocked2;
-                AchievementsManager.GetAchievement("ACH_UNLOCK_HARD_MODE", out achievementUnlocked2);
-                if(!achievementUnlocked2) {
+                bool achievementUnlocked;
+                AchievementsManager.GetAchievement("ACH_UNLOCK_HARD_MODE", out achievementUnlocked);
+                if(!achievementUnlocked) {
                     AchievementsManager.UnlockAchievement("ACH_UNLOCK_HARD_MODE");
                 }
             }
@@ -119,23 +119,23 @@ public class ScoreWindow : MonoBehaviour {
         // Thresholds are independent ifs, so a value of 500 unlocks the 500, 200 and 50
         // achievements in one call.
         if(value >= 500) {
-            bool achievementUnlocked3;
-            AchievementsManager.GetAchievement("ACH_500_CARS_MATCH", out achievementUnlocked3);
-            if(!achievementUnlocked3) {
+            bool achievementUnlocked;
+            AchievementsManager.GetAchievement("ACH_500_CARS_MATCH", out achievementUnlocked);
+            if(!achievementUnlocked) {
                 AchievementsManager.UnlockAchievement("ACH_500_CARS_MATCH");
             }
         }
         if(value >= 200) {
-            bool achievementUnlocked4;
-            AchievementsManager.GetAchievement("ACH_200_CARS_MATCH", out achievementUnlocked4);
-            if(!achievementUnlocked4) {
+            bool achievementUnlocked;
+            AchievementsManager.GetAchievement("ACH_200_CARS_MATCH", out achievementUnlocked);
+            if(!achievementUnlocked) {
                 AchievementsManager.UnlockAchievement("ACH_200_CARS_MATCH");
             }
         }
         if(value >= 50) {
-            bool achievementUnlocked5;
-            AchievementsManager.GetAchievement("ACH_50_CARS_MATCH", out achievementUnlocked5);
-            if(!achievementUnlocked5) {
+            bool achievementUnlocked;
+            AchievementsManager.GetAchievement("ACH_50_CARS_MATCH", out achievementUnlocked);
+            if(!achievementUnlocked) {
                 AchievementsManager.UnlockAchievement("ACH_50_CARS_MATCH");
             }
         }
