@@ -110,12 +110,11 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    private IEnumerator StopBGMusicIEnumerator(float t = 0f)
+    private IEnumerator StopBGMusicIEnumerator(float duration = 0f)
     {
-        float timeElapsed = 0;
         // A duration of 0 skips the fade and stops after one frame. Scaled time is used, so at
         // timeScale 0 the fade does not advance.
-        float duration = t;
+        float timeElapsed = 0;
 
         // The track is kept, so a track started during the fade is neither faded nor stopped.
         AudioSource music = _backgroundMusic;
@@ -164,8 +163,8 @@ public class SoundManager : MonoBehaviour
         // we create a temp gameobject to host our audio source
         GameObject temporaryAudioHost;
 
-        if (sound3d) temporaryAudioHost = (GameObject)Instantiate(audioSourcePrefabSFX3d);
-        else temporaryAudioHost = (GameObject)Instantiate(audioSourcePrefabSFX2d);
+        if (sound3d) temporaryAudioHost = Instantiate(audioSourcePrefabSFX3d);
+        else temporaryAudioHost = Instantiate(audioSourcePrefabSFX2d);
 
         temporaryAudioHost.transform.position = location;
 

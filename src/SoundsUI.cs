@@ -12,19 +12,19 @@ public class SoundsUI : MonoBehaviour {
     /// lifetime or hierarchy.
     /// </summary>
     public void PlayStartGame() {
-        Component go = SoundManager.Instance.PlaySound(clipsStartGame, transform.position);
-        go.transform.SetParent(SoundManager.Instance.transform);
+        AudioSource sound = SoundManager.Instance.PlaySound(clipsStartGame, transform.position);
+        sound.transform.SetParent(SoundManager.Instance.transform);
     }
     public void PlayButtonAccept() {
-        Component go = SoundManager.Instance.PlaySound(clipsButtonAccept, transform.position);
-        go.transform.SetParent(SoundManager.Instance.transform);
+        AudioSource sound = SoundManager.Instance.PlaySound(clipsButtonAccept, transform.position);
+        sound.transform.SetParent(SoundManager.Instance.transform);
     }
     public void PlayButtonBack() {
-        Component go = SoundManager.Instance.PlaySound(clipsButtonBack, transform.position);
-        go.transform.SetParent(SoundManager.Instance.transform);
+        AudioSource sound = SoundManager.Instance.PlaySound(clipsButtonBack, transform.position);
+        sound.transform.SetParent(SoundManager.Instance.transform);
     }
     public void PlayButtonSelect() {
-        Component go = SoundManager.Instance.PlaySound(clipsButtonSelect, transform.position);
-        go.transform.SetParent(SoundManager.Instance.transform);
+        AudioSource sound = SoundManager.Instance.PlaySound(clipsButtonSelect, transform.position);
+        sound.transform.SetParent(SoundManager.Instance.transform);
     }
 }
