@@ -87,7 +87,7 @@ public class Bullet : MonoBehaviour
     {
         Vector3 objectPos = Camera.main.WorldToViewportPoint(transform.position);
         // Viewport coordinates outside 0..1 are off screen.
-        if (objectPos.x < -0f || objectPos.x > 1f || objectPos.y < -0f || objectPos.y > 1f)
+        if (objectPos.x < 0f || objectPos.x > 1f || objectPos.y < 0f || objectPos.y > 1f)
         {
             gameObject.SetActive(false);
         }

@@ -178,10 +178,10 @@ public class Explosive : MonoBehaviour
 
                     if (other[index].GetComponent<Body>())
                     {
-                        var innIndice = player.childList.IndexOf(other[index].transform);
-                        if (innIndice < smallestIndex)
+                        var childIndex = player.childList.IndexOf(other[index].transform);
+                        if (childIndex < smallestIndex)
                         {
-                            smallestIndex = innIndice;
+                            smallestIndex = childIndex;
                             indiceBody = index;
                         }
                     }

@@ -255,10 +255,10 @@ public class Rock : MonoBehaviour
 
                         if (other[index].GetComponent<Body>())
                         {
-                            var innIndice = player.childList.IndexOf(other[index].transform);
-                            if (innIndice < smallestIndex)
+                            var childIndex = player.childList.IndexOf(other[index].transform);
+                            if (childIndex < smallestIndex)
                             {
-                                smallestIndex = innIndice;
+                                smallestIndex = childIndex;
                                 indiceBody = index;
                             }
                         }
