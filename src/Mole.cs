@@ -205,9 +205,9 @@ public class Mole : MonoBehaviour
         Vector3 nextPos = transform.position + HeadController.DirectionVector(randomDir);
         Collider2D pointCheck = null;
 
-        Vector3 previousVector = HeadController.DirectionVector(Direction.Up);
+        Vector3 upVector = HeadController.DirectionVector(Direction.Up);
         transform.eulerAngles =
-           new Vector3(0, 0, HeadController.GetAngleFromVector(previousVector) + HeadController.angleRotationAdjustment);
+           new Vector3(0, 0, HeadController.GetAngleFromVector(upVector) + HeadController.angleRotationAdjustment);
 
         switch (randomDir)
         {
