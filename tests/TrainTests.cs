@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-8: steering, ore, drill, blasts, shots, self-crash, the map's edge, moles.
+// The train: steering, ore, drill, blasts, shots, self-crash, the map's edge, moles.
 public class TrainTests : Play
 {
     static int Count(char c)
